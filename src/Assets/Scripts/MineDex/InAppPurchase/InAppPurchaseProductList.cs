@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class InAppPurchaseProductList : MonoBehaviour {
+	
+	public StoreItem[] products;
+}

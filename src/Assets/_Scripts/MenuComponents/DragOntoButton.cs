@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DragOntoButton : MonoBehaviour {
+	public UISprite lockSprite, unitSprite;
+	public int btnId;
+	public int curUnit = -1;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GUIMessageContainer : MonoBehaviour {	
+
+	public UILabel messageBody, messageTitle, cost;
+	public UISprite purchaseSprite;
+}

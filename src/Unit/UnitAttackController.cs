@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class UnitAttackController : MonoBehaviour {
+
+	void Start () {
+	
+	}
+
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UnitSpawnPoint : MonoBehaviour {
+
+    public GameObject unitToSpawn;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UnitSpawning : MonoBehaviour {
+
+    public AnimationClip clip;
+}

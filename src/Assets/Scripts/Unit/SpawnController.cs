@@ -188,7 +188,7 @@ public class SpawnController : MonoBehaviour
 		text.Fire();
 		
 		Color c= unitData[unitSpawn.unit].prefab.GetComponent<Unit>().unitColor;
-		soloPlayMode.UpdateUnitsUsed( this.GetPlayerUnitButtonValue(unitSpawn.unit) );
+		if(soloPlayMode) soloPlayMode.UpdateUnitsUsed( this.GetPlayerUnitButtonValue(unitSpawn.unit) );
 		AddUnit(unitSpawn.unit, unitSpawn.pos, unitSpawn.owner);
 	}
 	

@@ -37,6 +37,7 @@ public enum BuffType
 	IncreaseAttackSpeed = 4,
 	ReduceAttackDmg = 5,
 	IncreaseAttackDmg = 6,
+	Buff_Unit_HP = 0, Buff_Unit_AttackDamage = 1, Buff_Unit_AttackRange = 2, Buff_Unit_AttackSpeed = 3, Buff_Unit_MoveSpeed = 4,
 }
 
 [Serializable]

@@ -144,7 +144,7 @@ public class PlayerGUI : MonoBehaviour {
 		return( drawingArea.Contains( new Vector2( pos.x, pos.y ) ) );
 	}
 	public void SetCursor( bool onOff ) { showCursor = onOff; }
-	public void DisplayMessage( string message, float upTime, bool canClickAway ) {
+	public void DisplayMessage( string message, float upTime = 0.0f, bool canClickAway = true ) {
 		StartCoroutine( ShowMessage( message, upTime, canClickAway ) );
 	}
 	

@@ -29,6 +29,9 @@ namespace UnityEngine
             }
         }
 
+        // Stand-in only: every key and value, for the start's "prefs" command.
+        public static KeyValuePair<string, int>[] All() { return ints.OrderBy(p => p.Key, System.StringComparer.Ordinal).ToArray(); }
+
         static void Save()
         {
             if (file != null) File.WriteAllLines(file, ints.Select(p => p.Key + "=" + p.Value));

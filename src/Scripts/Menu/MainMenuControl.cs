@@ -159,7 +159,6 @@ public class MainMenuControl : MonoBehaviour {
 			SetupWorld(i, worldButtonControl.GetWorldContainer(i), worldButtonControl.GetWorldSelectionContainer(i));
 		}
 
-		SetupWorld(2, worldButtonControl.GetWorldContainer(2), worldButtonControl.GetWorldSelectionContainer(2));
 	}
 	
 	// Set up world ==> check if its locked

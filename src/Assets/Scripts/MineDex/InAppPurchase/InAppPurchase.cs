@@ -12,7 +12,7 @@ public class InAppPurchase : MonoBehaviour {
 
 	public Dictionary<StoreItem, string> productToPrice = new Dictionary<StoreItem, string>();
 
-	private InAppPurchaseProvider provider;
+	private InAppPurchaseGoogle provider;	// the Android provider; its own InitOnAwake says when to init
 	private OnPricesUpdated pricesUpdated;
 	private OnPurchaseSuccessfull purchaseSuccessfull;
 	private OnPurchaseCancel purchaseCancel;

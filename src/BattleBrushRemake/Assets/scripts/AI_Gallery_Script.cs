@@ -299,7 +299,7 @@ public class PaletteAndLoadOut : MonoBehaviour
 					icon.unitSprite.gameObject.SetActive(true);
 					playerSlot.unitSprite.gameObject.SetActive(false);
 					playerSlot.curUnit = -1;
-					PlayerPrefs.SetInt("Player_0_UnitSlot_" + playerSlot.btnId + "_UnitId" , currentUnitSelection);
+					PlayerPrefs.SetInt("Player_0_UnitSlot_" + playerSlot.btnId + "_UnitId" , playerSlot.curUnit);
 				}
 				
 				if(IsPaletteFull() == true)

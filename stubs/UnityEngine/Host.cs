@@ -89,6 +89,7 @@ namespace UnityEngine
                 Engine.destroyQueue.Clear();
                 foreach (Object o in doomed) Engine.DestroyNow(o);
             }
+            Input.EndFrame();
             if (Engine.pendingLoad != null)
             {
                 string level = Engine.pendingLoad;

@@ -33,6 +33,8 @@ namespace UnityEngine
             x = setX;
             y = setY;
         }
+        // Edges and movement belong to one frame: between frames (a click typed after a release) there are none.
+        internal static void EndFrame() { down = up = false; dx = dy = 0f; }
         internal static void Clear() { x = y = setX = setY = dx = dy = 0f; held = setHeld = down = up = false; }
     }
 

@@ -9,13 +9,13 @@ public static class Prefabs {
 	static readonly Dictionary<string, GameObject> formations = new Dictionary<string, GameObject>();
 
 	public static GameObject floatingText, paintMark, levelNameHolder, item;
-	static GameObject indicator, damagedEffect, healedEffect, spawnEffect, formingBlot, splat, splatSphere, buffParticle, debuffParticle,
+	public static GameObject indicator, damagedEffect, healedEffect, spawnEffect, formingBlot, splat, splatSphere, buffParticle, debuffParticle,
 		arrow, healOrb, buffOrb, boulder, blast, drumPulse, tarPuddle;
 
 	// The player's units in UnitList order, then the units only the AI fields.
 	public static GameObject[] palette;
 	public static readonly string[] paletteNames = { "Brawler", "Archer", "Bomber", "Smasher", "Healer", "Catapult" };
-	static GameObject grunt, tarGrunt, brute, volley, drummer, standard;
+	public static GameObject grunt, tarGrunt, brute, volley, drummer, standard;
 
 	public static void Build() {
 		if (built != null) return;

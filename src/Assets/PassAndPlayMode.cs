@@ -457,8 +457,8 @@ public class PassAndPlayMode : BaseGameMode {
 			if (player0Dead && player1Dead || player0Broke && player1Broke) {
 				msg = "" + classes.playerData.playerData[0].name + " and " + classes.playerData.playerData[1].name + "\nHave defeated each other!\n\n TIE GAME!!";
 			} else if (player0Dead || player1Dead || player0Broke || player1Broke) {
-				string playerWin = player0Dead ? classes.playerData.playerData[1].name : classes.playerData.playerData[0].name;
-				string playerLoss = player0Dead ? classes.playerData.playerData[0].name : classes.playerData.playerData[1].name;
+				string playerWin = (player0Dead || player0Broke && !player1Dead) ? classes.playerData.playerData[1].name : classes.playerData.playerData[0].name;
+				string playerLoss = (player0Dead || player0Broke && !player1Dead) ? classes.playerData.playerData[0].name : classes.playerData.playerData[1].name;
 				gameManagerAudio.clip = data.winSound;
 				gameManagerAudio.Play();
 				msg = "" + playerWin + " Has\nDefeated " + playerLoss + "!\n\n" + playerWin + " WINS!";

@@ -18,10 +18,10 @@ public static class Analytics {
         Debug.Log(text);
     }
 
-    // The bucket [buckets[i], buckets[i+1]) the value falls in, as text ("1-9", or "0" for a bucket of one value);
-    // empty when the value is outside all buckets.
+    // The bucket [buckets[i], buckets[i+1]) the value falls in, as text ("1-9", or "1" for a bucket of one value);
+    // empty below the second bound (nothing to report: an unused unit slot) and above the last.
     public static string ToRange(int value, int[] buckets) {
-        for (int i = 0; i < buckets.Length - 1; i++) {
+        for (int i = 1; i < buckets.Length - 1; i++) {
             if (value >= buckets[i] && value < buckets[i + 1]) {
                 int last = buckets[i + 1] - 1;
                 return last == buckets[i] ? buckets[i].ToString() : buckets[i] + "-" + last;

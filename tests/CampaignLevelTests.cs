@@ -5,12 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // World_W_Level_L scenes of the start, on the PlayerPrefs a first run writes (LoadSceneAsyncOnStart).
-public class CampaignLevelTests : GameTest, IDisposable {
-	readonly List<string> log = new List<string>();
+public class CampaignLevelTests : GameTest {
 	PlayerDataManager data;
-	public CampaignLevelTests() { Host.Logged += Log; }
-	public void Dispose() { Host.Logged -= Log; }
-	void Log(string line) { if (line.StartsWith("Analytics: ")) log.Add(line.Substring(11)); }
 
 	void Level(string scene, int slot1 = -1) {
 		PlayerPrefs.SetInt("BattleBrush_HasRunCheck", 1);

@@ -4,15 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class MainMenuTests : GameTest, IDisposable {
-	readonly List<string> analytics = new List<string>();
-	readonly Action<string> onLog;
-
-	public MainMenuTests() {
-		onLog = l => { if (l.StartsWith("Analytics: ")) analytics.Add(l.Substring(11)); };
-		Host.Logged += onLog;
-	}
-	public void Dispose() { Host.Logged -= onLog; }
+public class MainMenuTests : GameTest {
 
 	// A scene object by its path of names, e.g. "Slot1/Lock".
 	internal static GameObject Obj(string path) {
@@ -56,7 +48,7 @@ public class MainMenuTests : GameTest, IDisposable {
 		Assert.Equal("LoadingScene", Application.loadedLevelName);
 		Host.Run(Obj("LoadSceneAsyncOnStart").GetComponent<LoadSceneAsyncOnStart>().waitSmoothTime + 0.1f, 0.05f);
 		Assert.Equal("World_1_Level_2", Application.loadedLevelName);
-		Assert.Contains("World_1_Level_2_Start", analytics);
+		Assert.Contains("World_1_Level_2_Start", log);
 	}
 
 	[Theory]
@@ -194,6 +186,6 @@ public class MainMenuTests : GameTest, IDisposable {
 		Click("SurvivalButton", "PaletteBackButton", "CampaignButton", "World1Button", "World1Level2", "PaletteBackButton", "BackButton",
 			"SurvivalButton", "PaletteDoneButton");
 		Assert.Equal(new[] { "Palette/StoreEnter", "MainMenuEnter", "WorldSelectEnter", "Palette/StoreEnter", "WorldSelectEnter",
-			"Palette/StoreEnter", "PurchaseItem {UnitUsed_Survival=Brawler}", "SurvivalMode_Start" }, analytics);
+			"Palette/StoreEnter", "PurchaseItem {UnitUsed_Survival=Brawler}", "SurvivalMode_Start" }, log);
 	}
 }

@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class StoreTests : GameTest, IDisposable {
+public class StoreTests : GameTest {
 	const string Sku = "battlebrush_coins";
-	readonly List<string> log = new List<string>();
+	readonly List<string> lines = new List<string>();
 	readonly Action<string> onLog;
 
-	public StoreTests() { onLog = log.Add; Host.Logged += onLog; }
-	public void Dispose() { Host.Logged -= onLog; }
+	public StoreTests() { onLog = lines.Add; Host.Logged += onLog; }
+	public override void Dispose() { base.Dispose(); Host.Logged -= onLog; }
 
-	int Line(string part) { return log.FindIndex(l => l.Contains(part)); }
+	int Line(string part) { return lines.FindIndex(l => l.Contains(part)); }
 
 	static StoreItem MenuWithStore() {
 		Host.LoadScene("MainMenu");
@@ -31,7 +31,7 @@ public class StoreTests : GameTest, IDisposable {
 		Assert.Equal(GoogleIAB.standInPrice, InAppPurchase.instance.productToPrice[coins]);
 		Assert.True(Line("purchaseProduct") < 0);
 
-		log.Clear();
+		lines.Clear();
 		Assert.True(Host.Click("IAPButton"));
 		Host.Step();
 		Assert.True(Line("purchaseProduct " + Sku) >= 0);
@@ -47,7 +47,7 @@ public class StoreTests : GameTest, IDisposable {
 		iap.StartPurchase(coins, () => ok++, () => cancel++, null);
 		Assert.Equal((0, 1), (ok, cancel));
 
-		log.Clear();
+		lines.Clear();
 		GoogleIAB.TestMarkPaid(Sku);
 		try {
 			iap.StartPurchase(coins, () => ok++, () => cancel++, null);
@@ -60,7 +60,7 @@ public class StoreTests : GameTest, IDisposable {
 		Assert.Equal((1, 1), (ok, cancel));
 		int paid = Line("google successful:" + Sku), consume = Line("consumeProduct:" + Sku);
 		int consumed = Line("consume successful:" + Sku), done = Line("purchase finalized: coins");
-		Assert.True(paid >= 0 && paid < consume && consume < consumed && consumed < done, string.Join("\n", log));
+		Assert.True(paid >= 0 && paid < consume && consume < consumed && consumed < done, string.Join("\n", lines));
 
 		coins = MenuWithStore();
 		InAppPurchase.instance.StartPurchase(coins, null, null, null);

@@ -5,12 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // The SurvivorMode scene of the start, on the PlayerPrefs a first run writes (LoadSceneAsyncOnStart).
-public class SurvivalTests : GameTest, IDisposable {
-	readonly List<string> log = new List<string>();
+public class SurvivalTests : GameTest {
 	PlayerDataManager data;
-	public SurvivalTests() { Host.Logged += Log; }
-	public void Dispose() { Host.Logged -= Log; }
-	void Log(string line) { if (line.StartsWith("Analytics: ")) log.Add(line.Substring(11)); }
 
 	void Start(int highScore, int coins) {
 		PlayerPrefs.SetInt("BattleBrush_HasRunCheck", 1);

@@ -335,12 +335,7 @@ public static class BattleScenes {
 	}
 
 	static UIButtonMessage Button(string name, GameObject parent, GameObject target, string function) {
-		GameObject g = Obj(name, parent);
-		g.AddComponent<BoxCollider>();
-		UIButtonMessage msg = g.AddComponent<UIButtonMessage>();
-		msg.target = target;
-		msg.functionName = function;
-		return msg;
+		return Prefabs.Button(Obj(name, parent), target, function);
 	}
 
 	static UILabel Label(string name, GameObject parent) { return Obj(name, parent).AddComponent<UILabel>(); }

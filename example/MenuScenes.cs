@@ -202,12 +202,7 @@ public static class MenuScenes {
 	static UISprite Sprite(string name, Transform parent) { return Obj(name, parent).AddComponent<UISprite>(); }
 
 	static UIButtonMessage Button(string name, Transform parent, GameObject target, string function) {
-		GameObject g = Obj(name, parent);
-		g.AddComponent<BoxCollider>();
-		UIButtonMessage msg = g.AddComponent<UIButtonMessage>();
-		msg.target = target;
-		msg.functionName = function;
-		return msg;
+		return Prefabs.Button(Obj(name, parent), target, function);
 	}
 
 	static UIButtonMessageArg ArgButton(string name, Transform parent, GameObject target, string function, int arg) {

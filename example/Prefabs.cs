@@ -217,6 +217,15 @@ public static class Prefabs {
 		return s;
 	}
 
+	// A tappable object: NGUI sends function to target when it is clicked.
+	public static UIButtonMessage Button(GameObject g, GameObject target, string function) {
+		g.AddComponent<BoxCollider>();
+		UIButtonMessage msg = g.AddComponent<UIButtonMessage>();
+		msg.target = target;
+		msg.functionName = function;
+		return msg;
+	}
+
 	public static GameObject Obj(string name, GameObject parent) {
 		GameObject g = new GameObject(name);
 		if (parent) g.transform.parent = parent.transform;

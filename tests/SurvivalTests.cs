@@ -51,6 +51,26 @@ public class SurvivalTests : GameTest {
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
+	// Each easy formation once, then each medium one (in the order Start shuffled them), then hard ones at random;
+	// the formation list, used by campaign levels, does not end a run even when it is also filled.
+	[Fact]
+	public void WavesFieldEachEasyThenEachMediumFormationThenHardOnesAndNeverEnd() {
+		Host.LoadScene("SurvivorMode");
+		Host.Step();
+		AiFormationSpawner ai = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<AiFormationSpawner>();
+		ai.randomlySelect = false;
+		ai.formations = new[] { new AiFormationSpawner.Formation(), new AiFormationSpawner.Formation(), new AiFormationSpawner.Formation() };
+		List<string> fielded = new List<string>();
+		for (int i = 0; i < 11; i++) {
+			ai.SpawnNextWave();
+			fielded.Add(Host.SceneObjects.Last(g => g.name.StartsWith("Formation ")).name);
+			Assert.False(ai.IsDoneSpawning());
+		}
+		Assert.Equal(ai.easyFormations.Concat(ai.mediumFormations).Select(f => f.name + "(Clone)"), fielded.Take(10));
+		Assert.Contains(fielded[10], ai.hardFormations.Select(f => f.name + "(Clone)"));
+		Assert.Equal(new[] { 5, 5, 1 }, new[] { 0, 1, 2 }.Select(ai.GetWaveDifficultyCount));
+	}
+
 	// Waves 1-5 are easy (5 coins each), 6-10 medium (50), then hard (500); the high score is kept only when beaten.
 	// The base holds until the wave counter reaches `rounds`; then the next Grunt at the base ends the run.
 	[Theory]

@@ -117,8 +117,8 @@ public class AiFormationSpawner : MonoBehaviour
 				GameObject[] wave = nextSpawn > hardThresh ? hardFormations : nextSpawn > mediumThresh ? mediumFormations : easyFormations;
 				int c = nextSpawn > hardThresh ? 2 : nextSpawn > mediumThresh ? 1 : 0;
 				waveDifficultyCount[c]++;
-				index = nextSpawn >= hardThresh ? index - hardThresh : index >= mediumThresh ? index - mediumThresh : index;	
-				if(nextSpawn >= hardThresh) {
+				index = nextSpawn > hardThresh ? index - hardThresh : index >= mediumThresh ? index - mediumThresh : index;	
+				if(nextSpawn > hardThresh) {
 					index = UnityEngine.Random.Range(0, hardFormations.Length);
 					form = hardFormations[index];
 				}else{
@@ -139,7 +139,7 @@ public class AiFormationSpawner : MonoBehaviour
 				nextSpawn = 0;
 			}
 		
-			if(index == formations.Length - 1 && !randomlySelect) {
+			if(index == formations.Length - 1 && !randomlySelect && !useDifficultyLevels) {
 				doneSpawning = true;
 			}
 			

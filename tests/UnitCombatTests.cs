@@ -7,10 +7,11 @@ using Xunit;
 public class UnitCombatTests : GameTest {
 	UnitSpawner spawner; UnitManager units; PlayerDataManager data;
 
-	void Field(string scene) {
+	void Field(string scene, System.Action placeUnits = null) {
 		Host.LoadScene(scene);
 		GameObject cam = GameObject.FindGameObjectWithTag("MainCamera");
 		spawner = cam.GetComponent<UnitSpawner>(); units = cam.GetComponent<UnitManager>(); data = cam.GetComponent<PlayerDataManager>();
+		placeUnits?.Invoke();
 		Host.Step();
 	}
 	Unit Add(GameObject prefab, int owner, float x, float z) {
@@ -72,6 +73,20 @@ public class UnitCombatTests : GameTest {
 	}
 
 	[Fact]
+	public void AUnitPlacedInTheSceneWithoutASpriteHitsASpritelessTargetAgainAndAgain() {
+		// a unit already in the scene, tagged Unit, is set up by UnitSpawner.Start on player 1's side (its owner is not "0");
+		// this one is a 3D unit (no sprite animator), and its target has no sprite either
+		Field("PassnPlay", () => {
+			Prefabs.grunt.GetComponent<Unit>().sprite = null;
+			Prefabs.drummer.GetComponent<Unit>().sprite = null;
+			((GameObject)Object.Instantiate(Prefabs.grunt, new Vector3(0f, 0f, 1f), Quaternion.identity)).tag = "Unit";
+		});
+		Unit mark = Add(Prefabs.drummer, 0, 0f, 0f);
+		Host.Run(3.5f, 0.05f);
+		Assert.Equal(6, Hp(mark));
+	}
+
+	[Fact]
 	public void RangedStylesHitOnArrivalAndHealersMendHurtAlliesOnly() {
 		Field("PassnPlay");
 		Add(Prefabs.palette[1], 0, 0f, 0f);
@@ -118,6 +133,8 @@ public class UnitCombatTests : GameTest {
 	[Fact]
 	public void BuffsApplyWithTheirParticleStayWhileRefreshedAndTimeOut() {
 		Field("PassnPlay");
+		UnitStats drums = Prefabs.drummer.GetComponent<Unit>().stats;
+		drums.buffsGiven = new[] { drums.buffsGiven[0], new UnitBuff { buffPercentage = 0.25f } };	// the second left at None
 		Unit drummer = Add(Prefabs.drummer, 0, 0f, 0f), near = Add(Prefabs.palette[0], 0, 1f, 0f), away = Add(Prefabs.palette[0], 0, 5f, 0f);
 		Add(Prefabs.standard, 0, 20f, 0f);
 		Unit[] led = { Add(Prefabs.palette[0], 0, 20f, 2f), Add(Prefabs.palette[0], 0, 21f, 2f), Add(Prefabs.palette[0], 0, 20f, -2f) };
@@ -127,6 +144,7 @@ public class UnitCombatTests : GameTest {
 		// Buffer_AoE: +25% attackDmg to allies within aoeRange, with the buff particle
 		Assert.Equal(new[] { 10, 8 }, new[] { near.stats.attackDmg, away.stats.attackDmg });
 		Assert.Equal(new[] { 1, 0 }, new[] { Kids(near, "BuffParticle"), Kids(away, "BuffParticle") });
+		Assert.Equal(new[] { 40, 40 }, new[] { near.GetHealthController().maxHealth, Hp(near) });	// None buffs nothing
 		// Buffer_Ranged: moveSpeed +30%, attackSpeed -20% on projectileCount allies (the target and one near it)
 		Assert.Equal(new[] { 195, 195, 150 }, led.Select(u => (int)System.Math.Round(u.stats.moveSpeed * 100)));
 		Assert.Equal(new[] { 80, 80, 100 }, led.Select(u => (int)System.Math.Round(u.stats.attackSpeed * 100)));

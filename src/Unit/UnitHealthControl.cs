@@ -173,7 +173,8 @@ public class UnitHealthControl : MonoBehaviour {
                 }
             }
 
-            curUnitColor = sprite.color;
+            if (sprite)
+                curUnitColor = sprite.color;
         }
     }
 

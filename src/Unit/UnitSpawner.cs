@@ -7,15 +7,15 @@ public class UnitSpawner : MonoBehaviour {
     GameManager gameManager;
 
 	void Start () {
+        gameManager = gameObject.GetComponent<GameManager>();
+        unitManager = gameObject.GetComponent<UnitManager>();
+
         GameObject[] units = GameObject.FindGameObjectsWithTag("Unit");
         for (int i = 0; i < units.Length; i++)
         {
             Unit newUnit = units[i].GetComponent<Unit>();
             SetupUnit(newUnit);
         }
-
-        gameManager = gameObject.GetComponent<GameManager>();
-        unitManager = gameObject.GetComponent<UnitManager>();
 	}
 
     void SetupUnit(Unit unit)

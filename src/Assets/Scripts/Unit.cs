@@ -232,7 +232,7 @@ public class Unit : MonoBehaviour
             SetupBuffLists();
         }
         BuffType buffType = buff.buffType;
-        if((int)buffType < appliedBuffs.Count) {
+        if((int)buffType < appliedBuffs.Count && (int)buffType >= 0) {
             appliedBuffs[(int)buffType].buffPercentage -= buff.buffPercentage;
         }
 
@@ -625,7 +625,9 @@ public class Unit : MonoBehaviour
                 }
                 break;
             case UnitStateManager.UnitState.UnitAttacking:
-            sprite.SetBool("Moving", false);
+            if(sprite) {
+                sprite.SetBool("Moving", false);
+            }
             if(stats.movesWhileAttacking) {
                 if(!waitTarget) {
                     Move();
@@ -684,9 +686,11 @@ public class Unit : MonoBehaviour
         if(!animatingAttack && lastAttack+stats.attackSpeed < Time.time) {
             lastAttack = Time.time;
             animatingAttack = true;
-            sprite.SetBool("Attacking", true);
-            sprite.SetBool("Moving", false);
-            sprite.SetTrigger("Attack");
+            if(sprite) {
+                sprite.SetBool("Attacking", true);
+                sprite.SetBool("Moving", false);
+                sprite.SetTrigger("Attack");
+            }
             yield return new WaitForSeconds(attackAnimDelay);
             if(target) {
                 Attack(target);

@@ -30,7 +30,7 @@ public enum StateChangeType
 
 public enum BuffType
 {
-	None = 0,
+	None = -1,
 	ReduceMoveSpeed = 1,
 	IncreaseMoveSpeed = 2,
 	ReduceAttackSpeed = 3,

@@ -39,8 +39,8 @@ public class SmallComponentTests : GameTest {
 	[Theory]
 	[InlineData(532, 1f)]
 	[InlineData(798, 1.5f)]
-	[InlineData(266, 1.5f)]
-	public void UiWidensByScreenWidthsDistanceFrom532(int width, float scaleX) {
+	[InlineData(266, 0.5f)]
+	public void UiScalesByScreenWidthOver532(int width, float scaleX) {
 		int old = Screen.width;
 		Screen.width = width;
 		try {

@@ -10,7 +10,7 @@ public class ScaleUiForResolution : MonoBehaviour
 		
 		if(curWidth != baseScreenWidth)
 		{
-			float ratio = Mathf.Abs(curWidth - baseScreenWidth)/baseScreenWidth;
+			float ratio = (curWidth - baseScreenWidth)/baseScreenWidth;
 			
 			this.transform.localScale = new Vector3(ratio + 1 , 1, 1);			
 		}

@@ -189,7 +189,8 @@ using System;
             targetControl.SetArc(stats.attackArcRange);
         }
 
-        if (targetControl.MeetsDirectionalRequirements(attackTarget.transform.position, direction) && targetControl.MeetsUnitRequirements(attackTarget, restrict))
+        if (targetControl.MeetsDirectionalRequirements(attackTarget.transform.position, direction) && targetControl.MeetsUnitRequirements(attackTarget, restrict)
+            && Vector3.Distance(transform.position, attackTarget.transform.position) >= stats.minAttackRange)
             canAtk = true;
 
         return canAtk;

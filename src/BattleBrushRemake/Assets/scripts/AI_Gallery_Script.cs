@@ -131,6 +131,10 @@ public class PaletteAndLoadOut : MonoBehaviour
 							icon = galleryUnitBoxes.GetChild(btn.curUnit).GetComponent<UnitGalleryIcon>();
 							icon.unitSprite.gameObject.SetActive(true);
 						}
+						else
+						{
+							unitSelectedCount++;
+						}
 						
 						PlayerPrefs.SetInt("Player_0_UnitSlot_" + btn.btnId + "_UnitId" , currentUnitSelection);
 						
@@ -320,7 +324,6 @@ public class PaletteAndLoadOut : MonoBehaviour
 		SetupUnitDescription ( unitList.unitList[btn]);
 		currentUnitSelection = btn;
 		UnitGalleryIcon icon = galleryUnitBoxes.GetChild(btn).GetComponent<UnitGalleryIcon>();
-		unitSelectedCount++;
 		
 		if( icon.newSymbol.activeInHierarchy &&  PlayerPrefs.GetInt("BattleBrushUnit" + btn + "NewDisabled") == 0 )
 		{
@@ -514,6 +517,7 @@ public class PaletteAndLoadOut : MonoBehaviour
 	
 	void SetupPlayerUnitButtons()
 	{
+		unitSelectedCount = 0;
 		for( int i = 0; i < playerUnitButtons.childCount; ++i )
 		{
 			int playerUnitSelection = PlayerPrefs.GetInt( "Player_0_UnitSlot_" + i + "_UnitId" );

@@ -163,7 +163,9 @@ public static class BattleScenes {
 				pd.combatCameraAnchor = Anchor("Player" + p + "CombatAnchor", view);
 				pd.unitPlacementAnchor = Anchor("Player" + p + "PlacementAnchor", view);
 				pd.viewAttackingUnitsCamera = Anchor("Player" + p + "AttackersCamera", view);
-				pd.viewAttackingUnitsCamera.AddComponent<Camera>().orthographicSize = 12f;
+				Camera attackersCamera = pd.viewAttackingUnitsCamera.AddComponent<Camera>();
+				attackersCamera.orthographic = true;
+				attackersCamera.orthographicSize = 12f;
 				pd.viewAttackingUnitsCamera.SetActive(false);
 				pd.units = (p == 1 && soloMode) ? new[] { -1, -1, -1, -1, -1 } : new[] { 0, 1, 2, 3, 4 };
 				pd.items = new[] { new ItemData { itemId = 0 }, new ItemData { itemId = 1 } };

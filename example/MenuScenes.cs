@@ -96,6 +96,7 @@ public static class MenuScenes {
 		palette.mainMenuControl = menu;
 		palette.unitList = units;
 		palette.camera = Obj("PaletteCamera", pal).AddComponent<Camera>();
+		palette.camera.orthographic = true;
 		palette.camera.orthographicSize = 1f;
 		palette.camera.transform.position = new Vector3(0f, 0f, -10f);
 		palette.btnMask = 1 << SlotLayer;

@@ -22,23 +22,25 @@ public static class Program {
 		while ((line = Console.ReadLine()) != null) {
 			string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) continue;
-			switch (w[0]) {
-			case "wait": Host.Run(Num(w, 1)); break;
-			case "click":
-				string name = line.Trim().Substring(5).Trim();
-				Console.WriteLine(Host.Click(name) ? "clicked " + name : "nothing to click named " + name);
-				Host.Step();
-				break;
-			case "press": Mouse(Num(w, 1), Num(w, 2), true); break;
-			case "move": Mouse(Num(w, 1), Num(w, 2), true); break;
-			case "release": Mouse(mouseX, mouseY, false); break;
-			case "show": Show(); break;
-			case "prefs":
-				foreach (var kv in PlayerPrefs.All()) Console.WriteLine(kv.Key + " = " + kv.Value);
-				break;
-			case "quit": return 0;
-			default: Console.WriteLine("commands: wait S | click NAME | press X Y | move X Y | release | show | prefs | quit"); break;
-			}
+			try {
+				switch (w[0]) {
+				case "wait": Host.Run(Num(w, 1)); break;
+				case "click":
+					string name = line.Trim().Substring(5).Trim();
+					Console.WriteLine(Host.Click(name) ? "clicked " + name : "nothing to click named " + name);
+					Host.Step();
+					break;
+				case "press": Mouse(Num(w, 1), Num(w, 2), true); break;
+				case "move": Mouse(Num(w, 1), Num(w, 2), Input.GetMouseButton(0)); break;
+				case "release": Mouse(mouseX, mouseY, false); break;
+				case "show": Show(); break;
+				case "prefs":
+					foreach (var kv in PlayerPrefs.All()) Console.WriteLine(kv.Key + " = " + kv.Value);
+					break;
+				case "quit": return 0;
+				default: Console.WriteLine("commands: wait S | click NAME | press X Y | move X Y | release | show | prefs | quit"); break;
+				}
+			} catch (FormatException) { Console.WriteLine("not a number: " + line.Trim()); }
 		}
 		return 0;
 	}

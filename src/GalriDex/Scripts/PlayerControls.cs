@@ -115,11 +115,11 @@ public class PlayerControls : MonoBehaviour {
                         playerGUI.SetDisplayDrawingArea(true);
                     }
                 }
-                
-                // Release
-                if (Input.GetMouseButtonUp(0)) {
-                    EndInput();
-                }
+            }
+
+            // Release
+            if (Input.GetMouseButtonUp(0)) {
+                EndInput();
             }
         }
 	}

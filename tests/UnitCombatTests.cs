@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Units spawned as the game does (UnitSpawner.AddUnit) in the example's battle scenes. In PassnPlay (held at its
+// Units spawned as the game does (UnitSpawner.AddUnit, or placed before UnitSpawner.Start) in the example's battle scenes. In PassnPlay (held at its
 // coin-flip message) units stand idle with their paint reward; Drummers serve as targets: they neither attack nor charge.
 public class UnitCombatTests : GameTest {
 	UnitSpawner spawner; UnitManager units; PlayerDataManager data;

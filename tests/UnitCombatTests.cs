@@ -2,8 +2,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Units spawned as the game does (UnitSpawner.AddUnit, or placed before UnitSpawner.Start) in the example's battle scenes. In PassnPlay (held at its
-// coin-flip message) units stand idle with their paint reward; Drummers serve as targets: they neither attack nor charge.
+// Units spawned as the game does (UnitSpawner.AddUnit, or placed before UnitSpawner.Start) in the example's battle
+// scenes. In PassnPlay (held at its coin-flip message) units stand idle with their paint reward; Drummers serve as
+// targets: they neither attack nor charge.
 public class UnitCombatTests : GameTest {
 	UnitSpawner spawner; UnitManager units; PlayerDataManager data;
 

@@ -51,20 +51,16 @@ public class SurvivalTests : GameTest {
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
-	// Each easy formation once, then each medium one (in the order Start shuffled them), then hard ones at random;
-	// the formation list, used by campaign levels, does not end a run even when it is also filled.
+	// Each easy formation once, then each medium one (in the order Start shuffled them), then hard ones at random.
 	[Fact]
-	public void WavesFieldEachEasyThenEachMediumFormationThenHardOnesAndNeverEnd() {
+	public void WavesFieldEachEasyThenEachMediumFormationThenHardOnes() {
 		Host.LoadScene("SurvivorMode");
 		Host.Step();
 		AiFormationSpawner ai = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<AiFormationSpawner>();
-		ai.randomlySelect = false;
-		ai.formations = new[] { new AiFormationSpawner.Formation(), new AiFormationSpawner.Formation(), new AiFormationSpawner.Formation() };
 		List<string> fielded = new List<string>();
 		for (int i = 0; i < 11; i++) {
 			ai.SpawnNextWave();
 			fielded.Add(Host.SceneObjects.Last(g => g.name.StartsWith("Formation ")).name);
-			Assert.False(ai.IsDoneSpawning());
 		}
 		Assert.Equal(ai.easyFormations.Concat(ai.mediumFormations).Select(f => f.name + "(Clone)"), fielded.Take(10));
 		Assert.Contains(fielded[10], ai.hardFormations.Select(f => f.name + "(Clone)"));

@@ -200,15 +200,15 @@ public class Unit : MonoBehaviour
     public void SetBuffableStat(BuffType buff) {
         switch(buff) {
             case BuffType.Buff_Unit_HP:
-            float oldHealth = (float)health.maxHealth;
+            float oldHealth = health.maxHealth;
             health.maxHealth = (int)appliedBuffs[(int)buff].GetOriginalValue();
-            health.maxHealth = (int)((float)health.maxHealth + (float)health.maxHealth*appliedBuffs[(int)buff].buffPercentage);
+            health.maxHealth = (int)(health.maxHealth + health.maxHealth*appliedBuffs[(int)buff].buffPercentage);
             health.curHealth += health.maxHealth - (int)oldHealth;
             health.CheckOutOfHP();
             break;
             case BuffType.Buff_Unit_AttackDamage:
             stats.attackDmg = (int)appliedBuffs[(int)buff].GetOriginalValue();
-            stats.attackDmg = (int)((float)stats.attackDmg + (float)stats.attackDmg*appliedBuffs[(int)buff].buffPercentage);
+            stats.attackDmg = (int)(stats.attackDmg + stats.attackDmg*appliedBuffs[(int)buff].buffPercentage);
             break;
             case BuffType.Buff_Unit_AttackRange:
             stats.attackRange = appliedBuffs[(int)buff].GetOriginalValue();
@@ -241,10 +241,10 @@ public class Unit : MonoBehaviour
 
     public void SetupUnit(int ownerName, int enemyId, int unitDir, bool attack, UnitStateManager.UnitState initialState, PlayerDataManager dataMan, UnitManager unitMan) {
         if(ownerName == 1) {
-            float r1 = Mathf.Clamp(unitColor.r*0.7f, 0f, 1f);
-            float r2 = Mathf.Clamp(unitColor.g*0.7f, 0f, 1f);
-            float r3 = Mathf.Clamp(unitColor.b*0.7f, 0f, 1f);
-            unitColor = new Color(r1, r2, r3);
+            float r = Mathf.Clamp(unitColor.r*0.7f, 0f, 1f);
+            float g = Mathf.Clamp(unitColor.g*0.7f, 0f, 1f);
+            float b = Mathf.Clamp(unitColor.b*0.7f, 0f, 1f);
+            unitColor = new Color(r, g, b);
         }
         state = GetComponent<UnitStateManager>();
         state.SetState(baseState);
@@ -271,7 +271,7 @@ public class Unit : MonoBehaviour
             }
         }
 
-        originalForward = new Vector3(0f, 0f, (float)dataManager.playerData[ownerID].zDir);
+        originalForward = new Vector3(0f, 0f, dataManager.playerData[ownerID].zDir);
 
         GetComponent<UnitStateManager>().SetState(baseState);
 
@@ -817,18 +817,18 @@ public class Unit : MonoBehaviour
         }
 
         // These checks are already done when searching for an attack target in the Update function
-        if((int)attackStyle < 6) {
+        if(attackStyle < AttackStyle.Healer_Basic) {
             //Enemy units do not require checks
         }
         // Healer check if target is fully healed
-        else if((int)attackStyle < 7) {
+        else if(attackStyle < AttackStyle.Buffer_AoE) {
             if(target.GetHealthController().IsFullHP()) {
                 ResetAndRevert();
                 canAttack = false;
                 return canAttack;
             }
         }
-        else if((int)attackStyle < 9) {
+        else if(attackStyle < AttackStyle.None) {
             if(target.IsBeingBuffedBy(this)){
                 ResetAndRevert();
                 canAttack = false;
@@ -983,16 +983,16 @@ public class Unit : MonoBehaviour
         GameObject[] allUnits = new GameObject[0];
         bool healerCheck = false;
         bool buffCheck = false;
-        if((int)attackStyle < 6) {
+        if(attackStyle < AttackStyle.Healer_Basic) {
             // Basic/aoe/suicide/projectile/multi/skybomb
             allUnits = unitManager.GetUnits(targetID);
         }
         // HEALER - Search for allies that need it
-        else if((int)attackStyle < 7) {
+        else if(attackStyle < AttackStyle.Buffer_AoE) {
             allUnits = unitManager.GetUnits(ownerID);
             healerCheck = true;
         }
-        else if((int)attackStyle < 9) {
+        else if(attackStyle < AttackStyle.None) {
             allUnits = unitManager.GetUnits(ownerID);
             buffCheck = true;
         }

@@ -62,8 +62,6 @@ public class UnitManager : MonoBehaviour {
     {
         units[player].Add(unit);
 
-
-        Unit newUnit = unit.GetComponent<Unit>();
         if (player == 0)
             p0Units++;
         else

@@ -23,13 +23,13 @@ public class UnitSpawner : MonoBehaviour {
         if (unit)
         {
             string ownerStr = unit.owner;
-            int owner = (ownerStr == "0") ? 1 : 0;
-            int enemy = (ownerStr == "0") ? 0 : 1;
+            int enemy = (ownerStr == "0") ? 1 : 0;
+            int owner = (ownerStr == "0") ? 0 : 1;
             
-            int enemyFacingDir = dataManager.playerData[enemy].zDir;
-            bool enemyAttacking = dataManager.playerData[enemy].attacking;
+            int ownerFacingDir = dataManager.playerData[owner].zDir;
+            bool ownerAttacking = dataManager.playerData[owner].attacking;
 
-            unit.SetupUnit(enemy, owner, enemyFacingDir, enemyAttacking, UnitStateManager.UnitState.UnitIdle, dataManager, unitManager);
+            unit.SetupUnit(owner, enemy, ownerFacingDir, ownerAttacking, UnitStateManager.UnitState.UnitIdle, dataManager, unitManager);
         }
     }
 
@@ -70,8 +70,8 @@ public class UnitSpawner : MonoBehaviour {
             {
                 newUnit = ((GameObject)Instantiate(prefab, new Vector3(pos.x, 0, pos.z), Quaternion.identity)).GetComponent<Unit>();
                 newUnit.owner = owner.ToString();
-                SetupUnit(newUnit, (owner));
-                unitManager.AddUnit(newUnit.gameObject, (owner));
+                SetupUnit(newUnit, owner);
+                unitManager.AddUnit(newUnit.gameObject, owner);
 
                 if (gameManager.gameMode == GameManager.GameMode.SoloVsAI)
                 {

@@ -572,16 +572,16 @@ public class PaletteAndLoadOut : MonoBehaviour
 	}
 	
 	
-	bool AtUnitStarThresh( int dat )
+	bool AtUnitStarThresh( int id )
 	{
-		UnitData unitData = unitList.unitList[dat];
+		UnitData unitData = unitList.unitList[id];
 		bool atThresh = false;
 		Unit unit = unitData.prefab.GetComponent<Unit>();
 		if( playerStarCount >= unit.stats.unitStarAvailabilityThresh )
 		{
-			if( PlayerPrefs.GetInt("BattleBrushUnit" + dat + "NewDisabled") == 0 && dat != 0 )
+			if( PlayerPrefs.GetInt("BattleBrushUnit" + id + "NewDisabled") == 0 && id != 0 )
 			{
-				UnitGalleryIcon icon = galleryUnitBoxes.GetChild( dat ).GetComponent<UnitGalleryIcon>();
+				UnitGalleryIcon icon = galleryUnitBoxes.GetChild( id ).GetComponent<UnitGalleryIcon>();
 				icon.newSymbol.SetActive(true);
 			}
 			atThresh = true;
@@ -668,50 +668,47 @@ public class PaletteAndLoadOut : MonoBehaviour
 	
 	public bool IsUnitEquipped( int unit )
 	{
-		bool equiped = false;
+		bool equipped = false;
 		
 		for( int i = 0; i < 5; ++i )
 		{
 			if( PlayerPrefs.GetInt( "Player_0_UnitSlot_" + i + "_UnitId" ) == unit )
 			{
-				equiped = true;
+				equipped = true;
 				break;
 			}	
 		}
 		
-		return equiped;
+		return equipped;
 	}
 
 	public bool IsUnitPurchasedAndEquipped( int unit )
 	{
-		bool equipped = false;
-		equipped = IsUnitEquipped( unit );
+		bool equipped = IsUnitEquipped( unit );
 		
-		bool purchased = false;
-		
-		purchased = IsUnitAvailable(unit);
+		bool purchased = IsUnitAvailable(unit);
 		
 		return purchased && equipped;
 	}
 	
-	bool IsUnitAvailable(int dat)
+	bool IsUnitAvailable(int id)
 	{
-		UnitData unitData = unitList.unitList[dat];
+		UnitData unitData = unitList.unitList[id];
 		
-		bool a = false;
+		bool available = false;
 		
 		Unit unit = unitData.prefab.GetComponent<Unit>();
 		if( unit.stats.unitUnlockCost == 0 )
 		{
-			a = true;
+			available = true;
 		}
 		
-		if( PlayerPrefs.GetInt("BattleBrushUnit" + dat + "Unlocked") != 0 )
+		if( PlayerPrefs.GetInt("BattleBrushUnit" + id + "Unlocked") != 0 )
 		{
-			a = true;
+			available = true;
 		}
 		
-		return a;
+		return available;
 	}
 	
 	void ToggleInfoGraphic()

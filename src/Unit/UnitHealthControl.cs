@@ -126,7 +126,7 @@ public class UnitHealthControl : MonoBehaviour {
        
 
             //CHANGE COLOR IF A THRESHOLD IS REACHED, NOT EVERY FRAME / UPDATE
-            if (((float)curHealth / (float)maxHealth) < (modifyColorThresh) && prevHealth > curHealth)
+            if (((float)curHealth / maxHealth) < (modifyColorThresh) && prevHealth > curHealth)
             {
                 modifyColorThresh -= colorChangeInterval;
 
@@ -150,7 +150,7 @@ public class UnitHealthControl : MonoBehaviour {
                 }
 
             }
-            else if (((float)curHealth / (float)maxHealth) > (modifyColorThresh) && prevHealth < curHealth)
+            else if (((float)curHealth / maxHealth) > (modifyColorThresh) && prevHealth < curHealth)
             {
                 modifyColorThresh += colorChangeInterval;
 

@@ -8,7 +8,7 @@ public class SoloPlayVsAIMode : BaseGameMode {
     private AiFormationSpawner spawner;
     private PlayerDataManager dataManager;
     private SpawnController spawnController;
-    private UnitManager unitManger;
+    private UnitManager unitManager;
     private AudioSource brushAudio;
     private AudioSource gameManagerAudio;
     private AudioSource musicSource;
@@ -57,7 +57,7 @@ public class SoloPlayVsAIMode : BaseGameMode {
 
         dataManager = gameObject.GetComponent<PlayerDataManager>();
         spawnController = gameObject.GetComponent<SpawnController>();
-        unitManger = GetComponent<UnitManager>();
+        unitManager = GetComponent<UnitManager>();
     }
 
     public string GetUnitCountString(int val) {
@@ -278,7 +278,7 @@ public class SoloPlayVsAIMode : BaseGameMode {
 				unitsAttacking = GameObject.FindGameObjectsWithTag("1");
 
 				if (holdingAttackers && !spawner.randomlySelect) {
-					GameObject[] unitsDefending = unitManger.GetUnits(0);
+					GameObject[] unitsDefending = unitManager.GetUnits(0);
 					UnitStateManager.UnitState targetState = UnitStateManager.UnitState.UnitIdle;
 
 					if (unitsDefending.Length < 1) {
@@ -354,7 +354,7 @@ public class SoloPlayVsAIMode : BaseGameMode {
             PlayerPrefs.SetInt("BattleBrushPlayerCoinTotal", currentCoinCount);
 
             // units slain
-            int unitsSlain = unitManger.GetTotalUnitsSlain();
+            int unitsSlain = unitManager.GetTotalUnitsSlain();
             int realTotalUnitsSlain = PlayerPrefs.GetInt ("BattleBrushLifetimeUnitsSlain");
             int prevUnitsSlain = realTotalUnitsSlain;
             realTotalUnitsSlain += unitsSlain;
@@ -365,7 +365,6 @@ public class SoloPlayVsAIMode : BaseGameMode {
             int currentLevel = PlayerPrefs.GetInt ("BattleBrushCurrentPlayerLevel");
             int oldLevelVal = currentLevel;
             data.victoryScreen.playerLevelTxt.text = currentLevel.ToString ();
-            int nextLevelUpThreshID = currentLevel;
             int nextLevelUpValue = PlayerLevelConstants.levelUpThresholds [PlayerLevelConstants.levelUpThresholds.Length - 1];
             int oldNextLevelUpVal = nextLevelUpValue;
             if(currentLevel < PlayerLevelConstants.levelUpThresholds.Length && currentLevel >= 0) {
@@ -441,13 +440,13 @@ public class SoloPlayVsAIMode : BaseGameMode {
                 parameters.Add ("StarCount", rating.ToString ());
 
                 // Award player with coins
-                data.coinRewardAtEnd = (int)((float)hpLeft / (float)hpMax * (float)data.coinRewardAtEnd);
+                data.coinRewardAtEnd = (int)((float)hpLeft / hpMax * data.coinRewardAtEnd);
                 int currentCoinCount = PlayerPrefs.GetInt("BattleBrushPlayerCoinTotal") + data.coinRewardAtEnd;
                 PlayerPrefs.SetInt("BattleBrushPlayerCoinTotal", currentCoinCount);
 
                 if (data.victoryScreen) {
                     // units slain
-                    int unitsSlain = unitManger.GetTotalUnitsSlain();
+                    int unitsSlain = unitManager.GetTotalUnitsSlain();
                     int realTotalUnitsSlain = PlayerPrefs.GetInt ("BattleBrushLifetimeUnitsSlain");
                     int prevUnitsSlain = realTotalUnitsSlain;
                     realTotalUnitsSlain += unitsSlain;
@@ -459,7 +458,6 @@ public class SoloPlayVsAIMode : BaseGameMode {
                     int currentLevel = PlayerPrefs.GetInt ("BattleBrushCurrentPlayerLevel");
                     int oldLevelVal = currentLevel;
                     data.victoryScreen.playerLevelTxt.text = currentLevel.ToString ();
-                    int nextLevelUpThreshID = currentLevel;
                     int nextLevelUpValue = PlayerLevelConstants.levelUpThresholds [PlayerLevelConstants.levelUpThresholds.Length - 1];
                     int oldNextLevelUpVal = nextLevelUpValue;
                     if(currentLevel < PlayerLevelConstants.levelUpThresholds.Length && currentLevel >= 0) {
@@ -484,7 +482,7 @@ public class SoloPlayVsAIMode : BaseGameMode {
                     data.victoryScreen.AnimateToNewLevel(oldLevelVal, currentLevel, new Vector2(0, oldNextLevelUpVal), new Vector2(0, newNextLevelUpVal), unitsSlain, unitsKilledOnLevelUp - prevUnitsSlain);
 
                     data.victoryScreen.SetStarRating (rating);
-                    data.victoryScreen.levelHPPercentage.text = ((int)((float)hpLeft / (float)hpMax * 100f)).ToString() + "%";
+                    data.victoryScreen.levelHPPercentage.text = ((int)((float)hpLeft / hpMax * 100f)).ToString() + "%";
                     data.victoryScreen.levelName.text = data.level.ToString ();
                     data.victoryScreen.goldEarnedTxt.text = data.coinRewardAtEnd.ToString ("n0");
                     data.victoryScreen.HidePauseMenu();

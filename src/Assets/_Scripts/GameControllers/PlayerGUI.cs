@@ -185,7 +185,7 @@ public class PlayerGUI : MonoBehaviour {
 		int hp = playerData.playerData[playerData.currentPlayer].currentHP;
 		int max = playerData.playerData[playerData.currentPlayer].totalHP;
 		playerHP.SetMinLabelVal( hp );
-		playerHP.UpdateDisplay( (float)hp/(float)max );
+		playerHP.UpdateDisplay( (float)hp/max );
 	}
 
 	void DisplayOpponentHP() {
@@ -196,7 +196,7 @@ public class PlayerGUI : MonoBehaviour {
 		hp = playerData.playerData[player].currentHP;
 		max = playerData.playerData[player].totalHP;
 		enemyHP.SetMinLabelVal( hp );
-		enemyHP.UpdateDisplay( (float)hp/(float)max );
+		enemyHP.UpdateDisplay( (float)hp/max );
 	}
 	
 	public void ShakePaintBar() { if( !shakingPaintBar ) { StartCoroutine( StartPaintBarShake( ) ); } }

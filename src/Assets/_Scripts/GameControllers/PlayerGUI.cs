@@ -97,8 +97,8 @@ public class PlayerGUI : MonoBehaviour {
 		float mWidth = 500;
 		float mHeight = 250;
 		messageBoxRect = new Rect(Screen.width/2 - mWidth/2, Screen.height/2 - mHeight/2, mWidth, mHeight );
-		mHeight = (float)mHeight*0.25f;
-		mWidth = (float)mWidth*.25f;
+		mHeight = mHeight*0.25f;
+		mWidth = mWidth*.25f;
 		messageBoxCloseBtnRect = new Rect(Screen.width/2 - mWidth/2, Screen.height/2 + mHeight/1.5f, mWidth, mHeight);
 		
 		incomingAttackBannerRect = new Rect(Screen.width/2 - Screen.width * 0.25f, enemyHPRect.y, Screen.width * 0.5f, 30.0f);
@@ -206,16 +206,12 @@ public class PlayerGUI : MonoBehaviour {
 
 	void OnGUI() {
 		if( !hidePlayerStats ) {
-			int enemyID, playerPref, playerMax; 
-			
-			if( playerData.currentPlayer == 0 )
-				enemyID = 1;
-			else enemyID = 0;
+			int playerCurrency, playerMax; 
 
-			playerPref = playerData.playerData[playerData.currentPlayer].currency;
+			playerCurrency = playerData.playerData[playerData.currentPlayer].currency;
 			playerMax = playerData.playerData[playerData.currentPlayer].maxCurrency;
-			playerPaint.UpdateDisplay((float)playerPref/(float)playerMax);
-			playerPaint.SetMinLabelVal(playerPref);
+			playerPaint.UpdateDisplay((float)playerCurrency/playerMax);
+			playerPaint.SetMinLabelVal(playerCurrency);
 			playerPaint.SetMaxLabelVal(playerMax);
 			//show player and enemy hp
 			if( gameMan.GetState() != GameStateController.GameState.Defense && gameMan.GetState() != GameStateController.GameState.Combat) {
@@ -244,22 +240,17 @@ public class PlayerGUI : MonoBehaviour {
 			GUI.color = Color.white;
 		}
 		if( showCursor ) {
-			int currency = playerData.playerData[playerData.currentPlayer].currency, max = playerData.playerData[playerData.currentPlayer].maxCurrency;
+			int currency = playerData.playerData[playerData.currentPlayer].currency;
 			if(currency >= spawnControl.unitData[spawnControl.currentUnit].prefab.GetComponent<Unit>().stats.unitPaintCost){
 				brushSprite.SetColor( storedColors[ spawnControl.currentUnit ] );
 				brushSprite.HidePaint (false);
-				
-				Rect brushRect = new Rect( Input.mousePosition.x-curBrushSize*0.2f,Screen.height-Input.mousePosition.y - curBrushSize + curBrushSize*0.1f, curBrushSize, curBrushSize );
-				
-				float subRectWidthSize = 20;
-				Rect personalityRect = new Rect( brushRect.xMin-(subRectWidthSize+subRectWidthSize/2), brushRect.yMin+brushRect.height*0.5f, subRectWidthSize, brushRect.height*0.5f );
 			}else{
 				brushSprite.HidePaint (true);
 			}
 		}
 		
-		int noCurrency =  playerData.playerData[playerData.currentPlayer].currency;
-		if(noCurrency < spawnControl.unitData[spawnControl.currentUnit].prefab.GetComponent<Unit>().stats.unitPaintCost){
+		int currentCurrency =  playerData.playerData[playerData.currentPlayer].currency;
+		if(currentCurrency < spawnControl.unitData[spawnControl.currentUnit].prefab.GetComponent<Unit>().stats.unitPaintCost){
 			playerPaint.label.color = Color.red;
 		}else{ 
 			playerPaint.label.color = Color.white;

@@ -69,10 +69,8 @@ public class PlayerControls : MonoBehaviour {
                             BeginInput();
                         }
                         
-                        float deltaX = Input.GetAxis("Mouse X");
-                        float deltaY = Input.GetAxis("Mouse Y");
-                        mouseDir.x = (float)deltaX;
-                        mouseDir.y = (float)deltaY;
+                        mouseDir.x = Input.GetAxis("Mouse X");
+                        mouseDir.y = Input.GetAxis("Mouse Y");
                     
                         // We sample the last couple of mouse deltas and need to remove the ones over what the user wants.
                         mouseDirs.Add(mouseDir);

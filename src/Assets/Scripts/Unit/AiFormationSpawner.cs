@@ -39,8 +39,8 @@ public class AiFormationSpawner : MonoBehaviour
 	
 	private int[] waveDifficultyCount;
 	
-	public int GetWaveDifficultyCount(int d) {	
-		return waveDifficultyCount[d];
+	public int GetWaveDifficultyCount(int difficulty) {	
+		return waveDifficultyCount[difficulty];
 	}
 	
 	public int GetWaveCount() {
@@ -60,13 +60,13 @@ public class AiFormationSpawner : MonoBehaviour
 	}
 	
 	private int GetNonEmptyFormationCount() {
-		int num = 0;
+		int count = 0;
 		foreach(Formation form in formations) {
 			if(form.formation != emptyFormation) {
-				num++;	
+				count++;	
 			}
 		}
-		return num;
+		return count;
 	}
 	
 	void Awake() {
@@ -104,7 +104,6 @@ public class AiFormationSpawner : MonoBehaviour
 	}
 
 	public bool SpawnNextWave() {
-		bool retVal = false;
 		int index;
 		GameObject form;
 			
@@ -115,8 +114,8 @@ public class AiFormationSpawner : MonoBehaviour
 			if(useDifficultyLevels) {
 				index = nextSpawn++;
 				GameObject[] wave = nextSpawn > hardThresh ? hardFormations : nextSpawn > mediumThresh ? mediumFormations : easyFormations;
-				int c = nextSpawn > hardThresh ? 2 : nextSpawn > mediumThresh ? 1 : 0;
-				waveDifficultyCount[c]++;
+				int difficulty = nextSpawn > hardThresh ? 2 : nextSpawn > mediumThresh ? 1 : 0;
+				waveDifficultyCount[difficulty]++;
 				index = nextSpawn > hardThresh ? index - hardThresh : index >= mediumThresh ? index - mediumThresh : index;	
 				if(nextSpawn > hardThresh) {
 					index = UnityEngine.Random.Range(0, hardFormations.Length);
@@ -125,13 +124,11 @@ public class AiFormationSpawner : MonoBehaviour
 					form = wave[index];
 				}
 			}else{
-				int r;
 				if(randomlySelect) {
-					r = UnityEngine.Random.Range(0, formations.Length);
+					index = UnityEngine.Random.Range(0, formations.Length);
 				}else {
-					r = nextSpawn++;
+					index = nextSpawn++;
 				}
-				index = r;
 				form = formations[index].formation;	
 			}
 			
@@ -149,8 +146,7 @@ public class AiFormationSpawner : MonoBehaviour
 				unit.GetComponent<Unit>().SetAttackMove();	
 			}
 			
-			retVal = true;
-		return retVal;
+		return true;
 	}
 
 	public void SpawnFormation(GameObject form)

@@ -151,11 +151,11 @@ public class SpawnController : MonoBehaviour
 			
 			float dist = newSpawn.unitSize * 0.2f;
 			
-			int num = Mathf.FloorToInt(magDist / dist);
+			int steps = Mathf.FloorToInt(magDist / dist);
 			
-			for(int i = num; i > 0; i--)
+			for(int i = steps; i > 0; i--)
 			{
-				Vector3 inbetweenPos = newSpawn.pos + vecDist * (dist * (float)i);
+				Vector3 inbetweenPos = newSpawn.pos + vecDist * (dist * i);
 				if(SpawnPositionValid(inbetweenPos, newSpawn.unitSize))
 				{
 					UnitSpawnInfo newUnitSpawnInfo = new UnitSpawnInfo();
@@ -187,7 +187,6 @@ public class SpawnController : MonoBehaviour
 		text.SetText((-unitData[unitSpawn.unit].prefab.GetComponent<Unit>().stats.unitPaintCost).ToString());
 		text.Fire();
 		
-		Color c= unitData[unitSpawn.unit].prefab.GetComponent<Unit>().unitColor;
 		if(soloPlayMode) soloPlayMode.UpdateUnitsUsed( this.GetPlayerUnitButtonValue(unitSpawn.unit) );
 		AddUnit(unitSpawn.unit, unitSpawn.pos, unitSpawn.owner);
 	}

@@ -61,8 +61,6 @@ public class PassAndPlayMode : BaseGameMode {
 
 	private bool canSpawnProjectile;
 
-    public PassAndPlayMode() { }
-
 	public override GameStateController.GameState GetState() {
 		return classes.gameState.GetState();
 	}

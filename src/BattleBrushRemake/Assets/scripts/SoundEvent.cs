@@ -5,14 +5,10 @@ public class SoundEvent : MonoBehaviour
 		public AudioClip[] audioClip;
 		public GameObject audioPlayer;
 		
-		public SoundEvent ()
-		{
-		}
-		
 		void PlaySound (int s)
 		{
-				GameObject AudioPlayer = Instantiate (audioPlayer, this.transform.position, this.transform.rotation) as GameObject;
-				AudioPlayer.audio.clip = audioClip [s];
-				AudioPlayer.audio.Play ();
+				GameObject soundObject = Instantiate (audioPlayer, this.transform.position, this.transform.rotation) as GameObject;
+				soundObject.audio.clip = audioClip [s];
+				soundObject.audio.Play ();
 		}
 }

@@ -139,8 +139,8 @@ public class Unit : MonoBehaviour
             AddBuff(appliedBuff);
         }
 
-        GameObject toSend = Instantiate(buff.buffParticle, transform.position, transform.rotation) as GameObject;
-        buff.buffParticle = toSend;
+        GameObject particle = Instantiate(buff.buffParticle, transform.position, transform.rotation) as GameObject;
+        buff.buffParticle = particle;
         buff.buffParticle.transform.parent = transform;
         activeBuffs.Add(buff);
     }
